@@ -1,0 +1,9 @@
+using System;
+
+namespace GamepadDevice
+{
+    public class DevStateEventArgs:EventArgs
+    {
+        public string state;
+    }
+}

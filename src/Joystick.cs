@@ -1,0 +1,10 @@
+using System;
+
+namespace GamepadDevice
+{    
+    public class JoystickEventArgs : EventArgs
+    {
+        public int xVal;
+        public int yVal;
+    }
+}

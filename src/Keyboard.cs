@@ -1,0 +1,10 @@
+using System;
+
+namespace GamepadDevice
+{
+    public class KeyboardEventArgs:EventArgs
+    {
+
+    }
+    
+}
