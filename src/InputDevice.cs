@@ -123,7 +123,7 @@ namespace GamepadDevice
         {
             _timer = new DispatcherTimer();
             // Set timer interval to short interval, so even a small movement will show on target
-            _timer.Interval = new TimeSpan(1);
+            _timer.Interval = TimeSpan.FromMilliseconds(1);
             
             _timer.Tick += new EventHandler(CollectData);
             _timer.Start();
