@@ -302,6 +302,11 @@ namespace GamepadDevice
                 Joystick(this, joystickState);
             }
 
+            if (Keyboard != null)
+            {
+                Keyboard(this, keyboradState);
+            }
+
             if (Device != null)
             {
                 Device(this, DevStateState);

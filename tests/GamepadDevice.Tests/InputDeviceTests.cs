@@ -94,6 +94,15 @@ namespace GamepadDevice.Tests
         }
 
         [Fact]
+        public void KeyboardEventIsRaised()
+        {
+            var device = Start("Gamepad\n");
+            bool raised = false;
+            device.Keyboard += (s, e) => raised = true;
+            Assert.True(PumpUntil(() => raised));
+        }
+
+        [Fact]
         public void DeviceEventReportsUnplugAndReplug()
         {
             var device = Start("Gamepad\n");
