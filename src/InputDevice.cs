@@ -135,6 +135,7 @@ namespace GamepadDevice
             // Poll events from joystick
             if (connectionCheck() == true)
             {
+                gamepad.Acquire(); // Acquire again, as unplugging the gamepad loses it
                 gamepad.Poll();
                 var datas = gamepad.GetBufferedData();
 
@@ -149,6 +150,15 @@ namespace GamepadDevice
                     if (state.Offset == JoystickOffset.Y)
                     {
                         joystickState.yVal = (127 * (state.Value - 32511)) / 32511;
+                    }
+
+                    // A new direction replaces the previous one
+                    if (state.Offset == JoystickOffset.PointOfViewControllers0 && state.Value % 9000 == 0)
+                    {
+                        buttonState.POVCtrl_UP = false;
+                        buttonState.POVCtrl_DOWN = false;
+                        buttonState.POVCtrl_LEFT = false;
+                        buttonState.POVCtrl_RIGHT = false;
                     }
 
                     if (state.Offset == JoystickOffset.PointOfViewControllers0 && state.Value == 0)

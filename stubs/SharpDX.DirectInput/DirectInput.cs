@@ -45,6 +45,7 @@ namespace SharpDX.DirectInput
     public class DirectInput
     {
         internal int read; // Update lines handed out since the device was plugged in
+        internal int unplugs; // Times the device was found unplugged: each one loses its acquisition
 
         // The device file's lines, or null when nothing is attached
         internal string[] ReadDevice()
@@ -62,6 +63,7 @@ namespace SharpDX.DirectInput
             {
             }
             read = 0; // Unplugged: the buffer starts again at the next plug in
+            unplugs++;
             return null;
         }
 
@@ -93,7 +95,7 @@ namespace SharpDX.DirectInput
     {
         public DeviceProperties Properties { get; } = new DeviceProperties();
 
-        public void Acquire() // The file needs no exclusive access
+        public virtual void Acquire() // The file needs no exclusive access
         {
         }
     }
@@ -102,6 +104,7 @@ namespace SharpDX.DirectInput
     {
         DirectInput directInput;
         List<JoystickUpdate> buffer = new List<JoystickUpdate>();
+        int acquired = -1; // directInput.unplugs when last acquired
 
         public Joystick(DirectInput directInput, Guid deviceGuid)
         {
@@ -114,10 +117,20 @@ namespace SharpDX.DirectInput
             return lines[0].Split(' ').Skip(1).Select(name => new EffectInfo { Name = name }).ToList();
         }
 
+        // Acquired until the device is next unplugged
+        public override void Acquire()
+        {
+            acquired = directInput.unplugs;
+        }
+
         // Move the update lines not read yet into the buffer
         public void Poll()
         {
-            string[] lines = directInput.ReadDevice() ?? new string[1];
+            string[] lines = directInput.ReadDevice();
+            if (acquired != directInput.unplugs)
+            {
+                throw new InvalidOperationException("Input lost: the device is not acquired.");
+            }
             for (; directInput.read < lines.Length - 1; directInput.read++)
             {
                 string[] update = lines[directInput.read + 1].Split(' ');

@@ -82,6 +82,10 @@ namespace GamepadDevice.Tests
                 File.AppendAllText(file, "PointOfViewControllers0 -1\n");
                 Assert.True(PumpUntil(() => directions() == ""));
             }
+
+            // From one direction to another without the centre between
+            File.AppendAllText(file, "PointOfViewControllers0 0\nPointOfViewControllers0 9000\n");
+            Assert.True(PumpUntil(() => directions() == "RIGHT"));
         }
 
         [Fact]
