@@ -8,8 +8,8 @@ namespace GamepadDevice
     {
         ButtonEventArgs buttonState = new ButtonEventArgs();
         JoystickEventArgs joystickState = new JoystickEventArgs();
-        KeyboardEventArgs keyboradState = new KeyboardEventArgs();
-        DevStateEventArgs DevStateState = new DevStateEventArgs();
+        KeyboardEventArgs keyboardState = new KeyboardEventArgs();
+        DevStateEventArgs deviceState = new DevStateEventArgs();
         DirectInput directInput = new DirectInput();
         public bool connected = false;
         Guid joystickGuid = Guid.Empty;
@@ -81,7 +81,7 @@ namespace GamepadDevice
 
             ///////////////////// timer
             SetupTimer();
-            DevStateState.state = "";
+            deviceState.state = "";
 
             return 0; // Succsess
         }
@@ -114,7 +114,7 @@ namespace GamepadDevice
                 return false;                                        // Failure  
             }
 
-            DevStateState.state = "";
+            deviceState.state = "";
             return true;
         }
 
@@ -299,7 +299,7 @@ namespace GamepadDevice
             }
             else
             {
-                DevStateState.state = "error";
+                deviceState.state = "error";
             }
             
             if (Button != null)
@@ -314,12 +314,12 @@ namespace GamepadDevice
 
             if (Keyboard != null)
             {
-                Keyboard(this, keyboradState);
+                Keyboard(this, keyboardState);
             }
 
             if (Device != null)
             {
-                Device(this, DevStateState);
+                Device(this, deviceState);
             }
 
         }
